@@ -23,7 +23,7 @@ public class CameraFade : MonoBehaviour {
     /// disabled.
     /// </summary>
     void OnPostRender() {
-        if (!OVRManager.tracker.isPositionTracked && TrackerManager.boundMode != TrackerManager.BoundMode.Disabled) {
+        if (!OVRManager.tracker.isPositionTracked && TrackerManager.boundMode != BoundMode.Off) {
             fadeMaterial.SetPass(0);
             GL.PushMatrix();
             // LoadOrtho maps 0..1 to the full viewport, so the quad below covers the whole view.
