@@ -8,7 +8,7 @@ namespace UnityEngine {
 
     public enum CursorLockMode { None, Locked }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Log, Exception }
 
     public static class Input {
         // Key names held this frame and the last: KeyCode names, Mouse0/Mouse1 and controller buttons.
