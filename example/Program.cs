@@ -23,22 +23,17 @@ static class Program {
             }
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int frames = words.Length > 0 && int.TryParse(words[^1], out int n) ? n : 0;
-            Input.keys.Clear();
+            if (frames > 0) words = words[..^1];
+            Input.Hold(words.Where(w => !w.Contains('=')));
             Input.axes.Clear();
-            foreach (string word in frames > 0 ? words[..^1] : words) Apply(word);
-            // Each line presses its keys anew.
-            Input.lastKeys.ExceptWith(Input.keys);
+            foreach (string word in words.Where(w => w.Contains('='))) Apply(word);
             for (int i = 0; i < Math.Max(frames, 1) && !Engine.quit; i++) Engine.Frame();
         }
     }
 
-    // A key name, or name=value for the mouse, a thumbstick, a button click or a device event.
+    // name=value for the mouse, a thumbstick, a button click or a device event.
     static void Apply(string word) {
         string[] parts = word.Split('=');
-        if (parts.Length == 1) {
-            Input.keys.Add(word);
-            return;
-        }
         string[] values = parts[1].Split(',');
         float[] n = values.Select(v => float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0).ToArray();
         if (parts[0] == "click") GUI.click = parts[1];

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -26,8 +25,7 @@ public static class Game {
 
     // Runs frames holding the keys, pressed anew.
     public static void Run(int frames, params string[] keys) {
-        Input.keys = new HashSet<string>(keys);
-        Input.lastKeys.ExceptWith(Input.keys);
+        Input.Hold(keys);
         for (int i = 0; i < frames; i++) Engine.Frame();
     }
 

@@ -15,6 +15,12 @@ namespace UnityEngine {
         public static HashSet<string> keys = new HashSet<string>(), lastKeys = new HashSet<string>();
         public static Dictionary<string, Vector2> axes = new Dictionary<string, Vector2>();
 
+        // Holds these keys from the next frame on, each pressed anew.
+        public static void Hold(IEnumerable<string> names) {
+            keys = new HashSet<string>(names);
+            lastKeys.ExceptWith(keys);
+        }
+
         public static bool Down(string key) => keys.Contains(key) && !lastKeys.Contains(key);
         public static Vector2 Axis(string name) => axes.TryGetValue(name, out Vector2 value) ? value : default;
         public static bool GetKey(KeyCode key) => keys.Contains(key.ToString());
