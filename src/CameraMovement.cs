@@ -27,8 +27,9 @@ public class CameraMovement : MonoBehaviour {
 
 
     void Start() {
-        // Pitch is applied as -rotationY below, so start from the negated current pitch.
-        rotationY = -transform.localEulerAngles.x;
+        // Pitch is applied as -rotationY below, so start from the negated current pitch, taken
+        // within ±180° as localEulerAngles gives 0..360.
+        rotationY = -Mathf.DeltaAngle(0, transform.localEulerAngles.x);
     }
     void Update() {
         //  (debug) 'Grave' toggles ability to rotate freely 

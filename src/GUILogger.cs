@@ -50,9 +50,9 @@ public class GUILogger : MonoBehaviour
         output = (obj == null ? "Null" : obj.ToString());
         stack = stackTrace;
 
-        string newLine = type != LogType.Log ? string.Empty : "\n [" + type + "] : ";
+        string newLine = type == LogType.Log ? string.Empty : " [" + type + "] : ";
         newLine += output;
-        newLine = "\n" + output;
+        newLine = "\n" + newLine;
         myLogQueue.Enqueue(newLine);
 
         if (type == LogType.Exception)

@@ -66,7 +66,10 @@ public class IntersectionManager : MonoBehaviour {
 
         dirty = false;
 
-        // Cleared first so that fewer than two trackers, or no overlap, shows nothing.
+        // Cleared first so that fewer than two trackers, or no overlap, shows nothing; the previous
+        // overlap mesh is freed.
+        if (meshFilter.sharedMesh != null)
+            Destroy(meshFilter.sharedMesh);
         meshFilter.sharedMesh = null;
 
         GameObject[] active = GetActiveTrackers();
@@ -99,8 +102,11 @@ public class IntersectionManager : MonoBehaviour {
             meshFilter.sharedMesh = CSG.Union(go.ToArray());
         }
 
-        //  clean up the left over CSG procedural meshes
-        foreach (GameObject g in go)
+        //  clean up the left over CSG procedural meshes, but for the one kept as the overlap
+        foreach (GameObject g in go) {
+            if (g.GetComponent<MeshFilter>().sharedMesh != meshFilter.sharedMesh)
+                DestroyImmediate(g.GetComponent<MeshFilter>().sharedMesh);
             DestroyImmediate(g);
+        }
     }
 }

@@ -146,11 +146,10 @@ public class TrackerManager : MonoBehaviour
                     trackers[i].SetBoundMode(boundMode);
                 }
 
-                // The Intersection mode is reported as "Off". The input is reported as "Keyboard"
-                // only when Z went down this frame.
+                // The input is reported as "Keyboard" only when Z went down this frame.
                 Analytics.CustomEvent("boundMode", new Dictionary<string, object>
                 {
-                    { "Mode", boundMode == BoundMode.Classic ? "Classic" : (boundMode == BoundMode.Fancy ? "Fancy" : "Off") },
+                    { "Mode", boundMode == BoundMode.Classic ? "Classic" : (boundMode == BoundMode.Fancy ? "Fancy" : (boundMode == BoundMode.Intersection ? "Intersection" : "Off")) },
                     { "Input", Input.GetKeyDown(KeyCode.Z) ? "Keyboard" : "Controller" }
                 });
             }

@@ -83,6 +83,7 @@ public class TrackerSpoofer
     {
         // Update first tracker
         OVRPose t = OVRManager.tracker.GetPose(0);
+        trackers[0].pose = t;
         spoofs[0].localPosition = t.position;
         spoofs[0].localRotation = t.orientation;
 

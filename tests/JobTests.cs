@@ -227,6 +227,7 @@ public class JobTests {
         Game.Run(10);
         Mesh three = overlap.sharedMesh;
         Assert.True(Width(three) > Width(pair) + 0.1f);
+        Assert.True((bool)typeof(Object).GetField("destroyed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pair));
         // Nothing is rebuilt while the overlap is hidden; showing it again rebuilds it.
         Game.Press("Z");
         Game.Device.present[2] = false;

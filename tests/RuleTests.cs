@@ -60,7 +60,7 @@ public class RuleTests {
         string panel = GUI.drawn.First(d => d.Contains("entry"));
         Assert.Contains("\nentry 07", panel);
         Assert.DoesNotContain("entry 06", panel);
-        Assert.EndsWith("\nboom\nat Trace.Line()", panel);
+        Assert.EndsWith("\n [Exception] : boom\nat Trace.Line()", panel);
         Assert.DoesNotContain("dropped", panel);
     }
 
@@ -73,6 +73,7 @@ public class RuleTests {
         Game.Run(10);
         Assert.True(Vector3.Distance(Game.Spoofs[2].position, Game.Sensor(2).transform.localPosition) < 1e-4f);
         Assert.True(Vector3.Distance(before, Game.Sensor(2).transform.localPosition) > 1);
+        Assert.True(Vector3.Distance(new Vector3(0, 1, 0), TrackerSpoofer.GetPose(0).position) < 1e-3f);
         Assert.False(TrackerSpoofer.GetPoseValid(3));
         Assert.Equal(Vector3.zero, TrackerSpoofer.GetPose(3).position);
     }
@@ -80,7 +81,9 @@ public class RuleTests {
     [Fact]
     public void CameraMovementRules() {
         Game.Load();
+        Game.Obj("ThirdCamera").transform.localEulerAngles = new Vector3(-10, 0, 0);
         Game.Press("C", "C", "C");
+        Assert.Equal(350, Game.Obj("ThirdCamera").transform.localEulerAngles.x, 2);
         Input.axes["mouse"] = new Vector2(0, 100);
         Game.Run(1, "Mouse1");
         Assert.Equal(271, Game.Obj("ThirdCamera").transform.localEulerAngles.x, 2);

@@ -97,5 +97,6 @@ namespace UnityEngine {
         public static float Tan(float f) => MathF.Tan(f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
+        public static float DeltaAngle(float current, float target) => ((target - current) % 360 + 540) % 360 - 180;
     }
 }
