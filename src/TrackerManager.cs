@@ -149,7 +149,7 @@ public class TrackerManager : MonoBehaviour
                 // The input is reported as "Keyboard" only when Z went down this frame.
                 Analytics.CustomEvent("boundMode", new Dictionary<string, object>
                 {
-                    { "Mode", boundMode == BoundMode.Classic ? "Classic" : (boundMode == BoundMode.Fancy ? "Fancy" : (boundMode == BoundMode.Intersection ? "Intersection" : "Off")) },
+                    { "Mode", boundMode.ToString() },
                     { "Input", Input.GetKeyDown(KeyCode.Z) ? "Keyboard" : "Controller" }
                 });
             }
