@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Text;
 using UnityEngine.VR;
 using UnityEngine.Analytics;
@@ -85,9 +84,9 @@ public class GameManager : MonoBehaviour {
                 OVRPose p = OVRManager.tracker.GetPose(i);
                 debugText.AppendLine("------");
                 debugText.AppendFormat("id: {0} | present: {1} | poseValid: {2}\n", i, OVRManager.tracker.GetPresent(i), OVRManager.tracker.GetPoseValid(i));
-                debugText.AppendFormat(String.Format("id: {0} | fov: {1}\n", i, OVRManager.tracker.GetFrustum(i).fov.ToString("f1")));
-                debugText.AppendFormat(String.Format("id: {0} | position: {1}\n", i, p.position.ToString("f4")));
-                debugText.AppendFormat(String.Format("id: {0} | rotation: {1}\n", i, p.orientation.eulerAngles.ToString("f4")));
+                debugText.AppendFormat("id: {0} | fov: {1}\n", i, OVRManager.tracker.GetFrustum(i).fov.ToString("f1"));
+                debugText.AppendFormat("id: {0} | position: {1}\n", i, p.position.ToString("f4"));
+                debugText.AppendFormat("id: {0} | rotation: {1}\n", i, p.orientation.eulerAngles.ToString("f4"));
             }
         }
 
