@@ -3,7 +3,7 @@ using UnityEngine;
 public class CameraManager : MonoBehaviour {
     new Camera camera;
     public static bool flip = true;
-    Vector3 cameraMatrix = new Vector3(-1, 1, 1);
+    Vector3 mirrorScale = new Vector3(-1, 1, 1);
 
     void Start() {
         camera = GetComponent<Camera>();
@@ -15,7 +15,7 @@ public class CameraManager : MonoBehaviour {
         camera.ResetProjectionMatrix();
 
         if (flip)
-            camera.projectionMatrix = camera.projectionMatrix * Matrix4x4.Scale(cameraMatrix);
+            camera.projectionMatrix = camera.projectionMatrix * Matrix4x4.Scale(mirrorScale);
     }
 
     void OnPreRender() {

@@ -77,7 +77,7 @@ public class IntersectionManager : MonoBehaviour {
         if (active.Length < 2)
             return;
 
-        List<GameObject> go = new List<GameObject>();
+        List<GameObject> pairs = new List<GameObject>();
 
         // intersect every pair of tracker frustums
         for (int i = 0; i < active.Length; i++)
@@ -88,22 +88,22 @@ public class IntersectionManager : MonoBehaviour {
                     if (mesh != null) {
                         GameObject result = new GameObject();
                         result.AddComponent<MeshFilter>().sharedMesh = mesh;
-                        go.Add(result);
+                        pairs.Add(result);
                     }
                 }
 
 
         //  if there are no intersections, exit early
-        if (go.Count == 0) {
+        if (pairs.Count == 0) {
             return;
-        } else if (go.Count == 1) {
-            meshFilter.sharedMesh = go[0].GetComponent<MeshFilter>().sharedMesh;
-        } else if (go.Count > 1) {
-            meshFilter.sharedMesh = CSG.Union(go.ToArray());
+        } else if (pairs.Count == 1) {
+            meshFilter.sharedMesh = pairs[0].GetComponent<MeshFilter>().sharedMesh;
+        } else if (pairs.Count > 1) {
+            meshFilter.sharedMesh = CSG.Union(pairs.ToArray());
         }
 
         //  clean up the left over CSG procedural meshes, but for the one kept as the overlap
-        foreach (GameObject g in go) {
+        foreach (GameObject g in pairs) {
             if (g.GetComponent<MeshFilter>().sharedMesh != meshFilter.sharedMesh)
                 DestroyImmediate(g.GetComponent<MeshFilter>().sharedMesh);
             DestroyImmediate(g);
