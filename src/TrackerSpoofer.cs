@@ -82,10 +82,10 @@ public class TrackerSpoofer
     public static void UpdateStatus()
     {
         // Update first tracker
-        OVRPose t = OVRManager.tracker.GetPose(0);
-        trackers[0].pose = t;
-        spoofs[0].localPosition = t.position;
-        spoofs[0].localRotation = t.orientation;
+        OVRPose pose = OVRManager.tracker.GetPose(0);
+        trackers[0].pose = pose;
+        spoofs[0].localPosition = pose.position;
+        spoofs[0].localRotation = pose.orientation;
 
         // Derive subsequent trackers from first
         for (int i = 1; i < 4; i++)
