@@ -88,7 +88,7 @@ public class TrackerSpoofer
         spoofs[0].localRotation = pose.orientation;
 
         // Derive subsequent trackers from first
-        for (int i = 1; i < 4; i++)
+        for (int i = 1; i < trackers.Length; i++)
         {
             // A disabled spoof reports an invalid pose at the origin.
             trackers[i].poseValid = trackers[i].enabled;
