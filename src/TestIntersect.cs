@@ -59,8 +59,7 @@ public class TestIntersect : MonoBehaviour
         union.AddComponent<MeshRenderer>().material = material;
         // The pairwise overlaps are merged into one mesh. The temporary pair objects are destroyed
         // afterwards and only Union remains.
-        Mesh m = CSG.Union(intersections);
-        union.AddComponent<MeshFilter>().sharedMesh = m;
+        union.AddComponent<MeshFilter>().sharedMesh = CSG.Union(intersections);
 
         for (int i = 0; i < combos; i++)
         {
